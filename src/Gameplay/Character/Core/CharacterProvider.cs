@@ -30,6 +30,7 @@ namespace Code.Gameplay.Character.Core
             // throws if the service is missing, while a missing container leaves input handling
             // skipped.
             _inputService = FindFirstObjectByType<DIContainer>()?.Resolve<IInputService>();
+            _inputService?.EnableMap(ActionMapping.Gameplay);
             _cameraController = FindFirstObjectByType<CameraController>();
         
             // Subscribe to health events
