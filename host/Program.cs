@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using Code.Gameplay.Camera;
 using Code.Gameplay.Character.Core;
+using Code.Gameplay.Character.Inventory;
 using Code.Gameplay.Character.Stats;
 using Code.Gameplay.Enemy;
 using KinematicCharacterController;
@@ -119,7 +120,7 @@ namespace Host
             if (player)
             {
                 var grounded = player.GetComponent<KinematicCharacterMotor>().GroundingStatus.IsStableOnGround;
-                var weapon = player.GetComponent<Code.Gameplay.Character.Inventory.WeaponInventory>().CurrentWeapon;
+                var weapon = player.GetComponent<WeaponInventory>().CurrentWeapon;
                 text += $"\nplayer {Vector(player.transform.position)} {(grounded ? "grounded" : "airborne")}" +
                         $" | health {player.HealthSystem.CurrentHealth:F0}" +
                         (player.enabled ? "" : " | no control") +

@@ -130,7 +130,7 @@ namespace Host
                 .Set("healthSystem", enemyHealth)
                 .Set("weapon", weapons[0])
                 .Set("weaponPoint", Make("WeaponPoint", enemy.transform, new Vector3(0.3f, 0.5f, 0.3f)).transform)
-                .Set("firePoint", Make("FirePoint", enemy.transform, new Vector3(0.3f, 0.5f, 0.7f)).transform)
+                .Set("firePoint", Make("FirePoint", enemy.transform, new Vector3(0f, 0.5f, 0.7f)).transform)
                 .Set("obstacleMask", (LayerMask)(-1));
             enemy.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
         }

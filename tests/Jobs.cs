@@ -54,12 +54,13 @@ namespace Tests
         [Fact]
         public void MenuAnimatesFollowsThePointerAndStartLoadsGameplay()
         {
-            Game.Menu("wait 5");
+            Game.Menu("wait 1");
             var logo = Engine.FindAll<TMP_Text>().Single();
             var fader = Engine.FindAll<Image>().Single(i => i.name == "Fader");
             var background = Engine.FindAll<Image>().Single(i => i.name == "Background");
             var music = Engine.FindAll<AudioSource>().Single();
-            Assert.InRange(logo.transform.localScale.x, 0.05f, 1.15f);
+            Assert.InRange(logo.transform.localScale.x, 0.05f, 0.95f);
+            Assert.InRange(logo.color.a, 0.05f, 0.95f);
             Assert.InRange(fader.color.a, 0.05f, 0.95f);
             Assert.InRange(music.volume, 0.05f, 0.95f);
 

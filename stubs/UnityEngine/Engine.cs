@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using DG.Tweening;
-using UnityEngine.InputSystem;
 
 namespace UnityEngine
 {
@@ -281,15 +280,13 @@ namespace UnityEngine
             }
         }
 
-        internal static IEnumerable<Collider> Colliders() => FindAll<Collider>();
-
         /// <summary>
         /// A collider that starts to overlap a trigger sends OnTriggerEnter to the behaviours of both objects.
         /// What a collider overlaps on its first step in the world counts as touching already.
         /// </summary>
         private static void Triggers()
         {
-            var colliders = Colliders().ToArray();
+            var colliders = FindAll<Collider>().ToArray();
             var touching = new HashSet<(Collider, Collider)>();
             for (var i = 0; i < colliders.Length; i++)
             {

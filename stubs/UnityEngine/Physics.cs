@@ -62,7 +62,7 @@ namespace UnityEngine
             hitInfo = default;
             var dir = direction.normalized;
             var nearest = maxDistance;
-            foreach (var collider in Engine.Colliders())
+            foreach (var collider in Engine.FindAll<Collider>())
             {
                 if (collider.isTrigger || (layerMask & (1 << collider.gameObject.layer)) == 0)
                 {
