@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        public const float DeltaTime = 0.02f;
+        internal const float DeltaTime = 0.02f;
         private const float Epsilon = 1e-4f;
 
         internal static readonly List<GameObject> Objects = new();
