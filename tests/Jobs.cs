@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Code.DI;
 using Code.Gameplay.Camera;
 using Code.Gameplay.Character.Stats;
@@ -117,7 +118,9 @@ namespace Tests
             var enemy = Game.Enemy.GetComponent<HealthSystem>();
             Game.Place(enemy, 0f, 1f, 8f);
 
-            Game.Type("<Mouse>/leftButton 1", "wait 30", "<Mouse>/leftButton 0");
+            Game.Type("<Mouse>/leftButton 1", "wait 30");
+            Assert.Equal(9, Game.Weapon.CurrentAmmo);
+            Game.Type("<Mouse>/leftButton 0", "wait 1", "<Mouse>/leftButton 1", "wait 1", "<Mouse>/leftButton 0");
             Assert.Equal(8, Game.Weapon.CurrentAmmo);
             Game.Type("wait 10");
 
@@ -153,9 +156,13 @@ namespace Tests
             health.OnDied += () => deaths++;
 
             health.TakeDamage(30f);
+            Game.Type("<Mouse>/leftButton 1", "wait 1");
             health.TakeDamage(500f);
             health.TakeDamage(10f);
             Game.Type("<Gamepad>/leftStick 0 1", "wait 20");
+
+            var shooting = typeof(WeaponBase).GetField("isShooting", BindingFlags.Instance | BindingFlags.NonPublic);
+            Assert.False((bool)shooting.GetValue(Game.Weapon));
 
             Assert.Equal(new[] { 70f, 0f }, changes);
             Assert.Equal(1, deaths);

@@ -142,10 +142,14 @@ namespace Tests
             Assert.False(pistol.IsReloading);
             pistol.Set("currentAmmo", 10).Set("reserveAmmo", 5).Reload();
             Assert.False(pistol.IsReloading);
+
+            pistol.Set("currentAmmo", 3);
+            Game.Type("key R", "wait 10", "key 2", "wait 1", "key 1", "wait 1", "key R", "wait 80");
+            Assert.Equal((8, 0), (pistol.CurrentAmmo, pistol.ReserveAmmo));
         }
 
         [Fact]
-        public void OnlyTheAutomaticWeaponFiresWithoutTheTriggerHeld()
+        public void OnlyTheAutomaticFiresUntriggeredAndTheRifleWaitsForItsBolt()
         {
             Game.Play();
             Game.Type("wait 50");
@@ -165,6 +169,13 @@ namespace Tests
 
             Assert.Equal(new[] { 0, 1, 0 }, untriggered);
             Assert.Equal(new[] { 1, 1, 1 }, triggered);
+
+            var rifle = Game.Weapon;
+            var loaded = rifle.CurrentAmmo;
+            Game.Type("<Mouse>/leftButton 1", "wait 100");
+            Assert.Equal(loaded, rifle.CurrentAmmo);
+            Game.Type("wait 30");
+            Assert.Equal(loaded - 1, rifle.CurrentAmmo);
         }
 
         [Fact]

@@ -271,6 +271,11 @@ namespace UnityEngine
             target.Destroyed = true;
         }
 
+        /// <summary>
+        /// Coroutines stop when their object is deactivated.
+        /// </summary>
+        internal static void Halt() => Routines.RemoveAll(r => r.owner && !r.owner.gameObject.activeInHierarchy);
+
         internal static void Advance(MonoBehaviour owner, IEnumerator routine)
         {
             if (owner && routine.MoveNext())

@@ -105,6 +105,10 @@ namespace UnityEngine
             {
                 Engine.WakeTree(this);
             }
+            else if (wasActive && !activeInHierarchy)
+            {
+                Engine.Halt();
+            }
         }
     }
 

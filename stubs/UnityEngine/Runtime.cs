@@ -87,6 +87,9 @@ namespace UnityEngine
         public float volume = 1f;
 
         public void PlayOneShot(AudioClip clip) => Console.WriteLine($"{name} plays {clip.name}");
+
+        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) =>
+            Console.WriteLine($"One shot audio plays {clip.name}");
     }
 
     public class ParticleSystem : Component

@@ -159,6 +159,8 @@ namespace Code.Gameplay.Enemy
                 return;
             }
             
+            // Each attack is a new trigger pull, which a semi-automatic weapon needs.
+            weapon.StopShooting();
             weapon.StartShooting();
         }
         

@@ -58,7 +58,8 @@ namespace Code.Gameplay.Weapons
 
             if (impactSound && _audioSource)
             {
-                _audioSource.PlayOneShot(impactSound);
+                // The bullet is destroyed below, so the sound plays from a source of its own.
+                AudioSource.PlayClipAtPoint(impactSound, hit.point, _audioSource.volume);
             }
 
             Destroy(gameObject);

@@ -35,6 +35,8 @@ namespace Code.Gameplay.Weapons
 
         protected bool isShooting;
         protected bool isReloading;
+        protected bool firedThisPull;
+        protected bool isCyclingBolt;
         protected float lastShotTime;
         protected float lastShotTryTime;
         
@@ -76,6 +78,9 @@ namespace Code.Gameplay.Weapons
 
         public void OnEnable()
         {
+            // Deactivation stops a running reload or bolt delay, so it is not left half done.
+            isReloading = false;
+            isCyclingBolt = false;
             if (muzzleFlash != null)
             {
                 muzzleFlash.Stop();
@@ -83,12 +88,12 @@ namespace Code.Gameplay.Weapons
         }
 
         /// <summary>
-        /// Checks run in order: reloading, cooldown, then empty magazine, which plays the empty
-        /// sound instead of firing.
+        /// Checks run in order: reloading or bolt cycling, cooldown, then empty magazine, which plays
+        /// the empty sound instead of firing.
         /// </summary>
         public virtual void Shoot()
         {
-            if (isReloading) 
+            if (isReloading || isCyclingBolt) 
                 return;
             
             // fireRate is the minimum number of seconds between shots, so 0.5 allows two shots per
@@ -105,8 +110,12 @@ namespace Code.Gameplay.Weapons
             switch (fireMode)
             {
                 case FireMode.SemiAutomatic:
-                    if (isShooting) 
+                    // One shot per trigger pull; StopShooting releases the trigger.
+                    if (isShooting && !firedThisPull)
+                    {
+                        firedThisPull = true;
                         PerformShot();
+                    }
                     break;
                 case FireMode.Automatic:
                     PerformShot();
@@ -175,6 +184,7 @@ namespace Code.Gameplay.Weapons
         public virtual void StopShooting()
         {
             isShooting = false;
+            firedThisPull = false;
             if (muzzleFlash != null)
             {
                 muzzleFlash.Stop();
@@ -248,7 +258,9 @@ namespace Code.Gameplay.Weapons
 
         protected virtual IEnumerator BoltActionDelay()
         {
+            isCyclingBolt = true;
             yield return new WaitForSeconds(reloadTime);
+            isCyclingBolt = false;
         }
     }
 }

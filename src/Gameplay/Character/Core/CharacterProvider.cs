@@ -49,6 +49,8 @@ namespace Code.Gameplay.Character.Core
             this.enabled = false;
             if (customCharacterController != null)
                 customCharacterController.enabled = false;
+            if (weaponInventory != null)
+                weaponInventory.StopShootingCurrentWeapon();
         
             Debug.Log("Character died!");
         }
