@@ -48,7 +48,7 @@ namespace Tests
 
             Assert.Equal(Vector2.zero, input.MoveInput);
             Assert.Equal(1, calls);
-            Assert.Equal(new Vector2(20f, 20f), input.MainMenuParalax);
+            Assert.Equal(new Vector2(20f, 20f), input.MainMenuParallax);
         }
 
         [Fact]

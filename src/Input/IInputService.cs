@@ -19,7 +19,7 @@ namespace Code.Input
         void EnableMap(ActionMapping actionMap);
         void DisableMap(ActionMapping actionMap);
         
-        Vector2 MainMenuParalax { get; }
+        Vector2 MainMenuParallax { get; }
         
         Vector2 LookInput { get; }
         Vector2 MoveInput { get; }

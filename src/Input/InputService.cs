@@ -10,7 +10,7 @@ namespace Code.Input
     /// </summary>
     public class InputService : IInputService
     {
-        public Vector2 MainMenuParalax { get; private set; }
+        public Vector2 MainMenuParallax { get; private set; }
         public Vector2 LookInput { get; private set; }
         public Vector2 MoveInput { get; private set; }
         public bool JumpPressed { get; private set; }
@@ -48,7 +48,7 @@ namespace Code.Input
         private void SetupMainMenuInputCallbacks()
         {
             var map = _inputActionAsset.actionMaps[0];
-            BindVector2(map, "Parallax", v => MainMenuParalax = v);
+            BindVector2(map, "Parallax", v => MainMenuParallax = v);
         }
 
         /// <summary>

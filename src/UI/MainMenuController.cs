@@ -160,7 +160,7 @@ namespace Code.UI
                 return;
             
             // Treated as screen pixels, since it is measured against the screen centre.
-            var mousePos = _inputService.MainMenuParalax;
+            var mousePos = _inputService.MainMenuParallax;
             var center = new Vector2(Screen.width / 2f, Screen.height / 2f);
 
             // Avoids dividing by zero on a zero-size screen.
