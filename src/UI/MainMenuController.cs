@@ -40,8 +40,7 @@ namespace Code.UI
         /// </summary>
         private void Start()
         {
-            var findFirstObjectByType = FindFirstObjectByType<DIContainer>();
-            _inputService = findFirstObjectByType.Resolve<IInputService>();
+            _inputService = FindFirstObjectByType<DIContainer>().Resolve<IInputService>();
             _inputService.EnableMap(ActionMapping.MainMenu);
             
             _audioSource = FindFirstObjectByType<AudioSource>();

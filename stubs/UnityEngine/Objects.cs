@@ -69,8 +69,6 @@ namespace UnityEngine
 
         public Transform transform => (Transform)Components[0];
 
-        public GameObject gameObject => this;
-
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
         internal Component AddComponent(Type type)

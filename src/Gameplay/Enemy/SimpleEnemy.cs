@@ -53,8 +53,7 @@ namespace Code.Gameplay.Enemy
             {
                 // The prefab reference is replaced by the spawned copy under weaponPoint, so all
                 // later weapon calls act on the instance in the scene.
-                GameObject weaponSpawn = Instantiate(weapon.gameObject, weaponPoint); 
-                weapon = weaponSpawn.GetComponent<WeaponBase>();
+                weapon = Instantiate(weapon.gameObject, weaponPoint).GetComponent<WeaponBase>();
                 weapon._firePoint = firePoint;
                 weapon.Reload();
                 // This overrides the serialized cooldown whenever a weapon is set. For example, a
@@ -196,7 +195,7 @@ namespace Code.Gameplay.Enemy
             this.enabled = false;
             
             // Spawn an item
-            GameObject go = Instantiate(Resources.Load<GameObject>("Prefabs/HealthBuff").gameObject);
+            GameObject go = Instantiate(Resources.Load<GameObject>("Prefabs/HealthBuff"));
             go.transform.position =  new Vector3 (transform.position.x, transform.position.y - 1f, transform.position.z);
             
             Destroy(this.gameObject, 1f);
