@@ -56,14 +56,14 @@ namespace Code.UI
             startGameButton.onClick.AddListener(OnStartGameClicked);
             exitButton.onClick.AddListener(OnExitButtonClicked);
 
-            AddButtonHoverEffect(startGameButton);
-            AddButtonHoverEffect(exitButton);
+            AddButtonClickEffect(startGameButton);
+            AddButtonClickEffect(exitButton);
         }
 
         /// <summary>
         /// The punch runs on click and stacks with the click handler's own punch.
         /// </summary>
-        private void AddButtonHoverEffect(Button button)
+        private void AddButtonClickEffect(Button button)
         {
             var rect = button.GetComponent<RectTransform>();
             button.onClick.AddListener(() =>
