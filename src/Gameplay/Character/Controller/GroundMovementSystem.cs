@@ -85,7 +85,7 @@ namespace Code.Gameplay.Character.Controller
                 // character and cancel the jump.
                 motor.ForceUnground(0.1f);
             
-                // Trigger the character controller's jump animation
+                // Start the character controller's jump cooldown
                 CustomCharacterController customController =
                     motor.CharacterController as CustomCharacterController;
                 
