@@ -58,7 +58,7 @@ namespace UnityEngine.InputSystem
             Paths = paths;
         }
 
-        public string name { get; }
+        internal string name { get; }
 
         public event Action<CallbackContext> performed;
 

@@ -75,10 +75,10 @@ namespace UnityEngine
 
     public struct Quaternion
     {
-        public float x;
-        public float y;
-        public float z;
-        public float w;
+        internal float x;
+        internal float y;
+        internal float z;
+        internal float w;
 
         internal Quaternion(float x, float y, float z, float w)
         {
@@ -206,7 +206,7 @@ namespace UnityEngine
 
     public struct LayerMask
     {
-        public int value;
+        internal int value;
 
         public static implicit operator int(LayerMask mask) => mask.value;
 

@@ -54,7 +54,7 @@ namespace UnityEngine
         internal bool Kept;
 
         public string tag = "Untagged";
-        public int layer;
+        internal int layer;
 
         public GameObject(string name)
         {
@@ -63,9 +63,9 @@ namespace UnityEngine
             Engine.Objects.Add(this);
         }
 
-        public bool activeSelf { get; private set; } = true;
+        internal bool activeSelf { get; private set; } = true;
 
-        public bool activeInHierarchy => activeSelf && (!transform.parent || transform.parent.gameObject.activeInHierarchy);
+        internal bool activeInHierarchy => activeSelf && (!transform.parent || transform.parent.gameObject.activeInHierarchy);
 
         public Transform transform => (Transform)Components[0];
 
@@ -180,7 +180,7 @@ namespace UnityEngine
         internal readonly List<Transform> Children = new();
 
         public Vector3 localPosition;
-        public Quaternion localRotation = Quaternion.identity;
+        internal Quaternion localRotation = Quaternion.identity;
         public Vector3 localScale = Vector3.one;
 
         public Transform parent
