@@ -16,8 +16,6 @@ namespace Tests
     /// </summary>
     internal static class Game
     {
-        public static void Menu() => Program.Start();
-
         public static void Play() => Menu("click Start", "wait 20");
 
         public static void Menu(params string[] lines)
